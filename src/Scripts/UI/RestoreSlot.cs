@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RestoreSlot : MonoBehaviour
+{ 
+    public void Restore()
+    {
+        VoodooSauce.RestorePurchases();
+    }
+}
