@@ -1,0 +1,5 @@
+public enum IAPBonusType
+{
+    MULTIPLIER,
+    PASSIVE
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public static class VibrationUtils
+{
+    public enum VibrationType
+    {
+        Medium
+    }
+
+    public static void Vibrate(VibrationType type)
+    {
+        Handheld.Vibrate();
+    }
+}
