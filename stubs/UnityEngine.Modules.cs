@@ -57,5 +57,5 @@ namespace UnityEngine.Purchasing
 {
     public enum InitializationFailureReason { PurchasingUnavailable }
 
-    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable }
+    public enum PurchaseFailureReason { PurchasingUnavailable, ProductUnavailable, DuplicateTransaction }
 }

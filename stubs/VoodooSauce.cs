@@ -67,7 +67,8 @@ public static class VoodooSauce
         Engine.Later(Initialize);
     }
 
-    // For a test's own call only: the store opens with these products and prices, and holds those owned.
+    // For a test's own call only: the store opens with these products and prices, and holds those owned
+    // (bought before: buying them again fails, restoring gives them back).
     public static void OpenStore(Dictionary<string, string> productPrices, params string[] ownedProducts)
     {
         prices = productPrices;
@@ -104,6 +105,10 @@ public static class VoodooSauce
             else if (!prices.ContainsKey(productId))
             {
                 listener.OnPurchaseFailure(productId, PurchaseFailureReason.ProductUnavailable);
+            }
+            else if (owned.Contains(productId))
+            {
+                listener.OnPurchaseFailure(productId, PurchaseFailureReason.DuplicateTransaction);
             }
             else
             {

@@ -10,10 +10,13 @@ public class Bonus : MonoBehaviour
 
     private float breakTime = 0;
 
-    // Update is called once per frame
+    // Update is called once per frame: the time runs while there is a cube to break
     void Update()
     {
-        FindTarget();
+        if (!FindTarget())
+        {
+            return;
+        }
         breakTime += Time.deltaTime;
         if (breakTime < TimeForBreak)
         {

@@ -377,11 +377,11 @@ public class GameManager : MonoBehaviour
 
     public void HideChest()
     {
-        leveledOnChest = false;
         ChestCamera.gameObject.SetActive(false);
         chestMode = false;
         if (leveledOnChest)
         {
+            leveledOnChest = false;
             CubeBuilder.instance.BuildCube(GetSizeForLevel(level));
         }
         else
@@ -549,6 +549,14 @@ public class GameManager : MonoBehaviour
         UIManager.instance.HideLevelUp();
         this.CubeProgress(0.0f);
         givingLevelUpReward = false;
+        if (complete)
+        {
+            BonusManager.instance.coins += GetSizeForLevel(Level) * GetSizeForLevel(Level) * (Level + 1) * 4 * 3;
+        }
+        else
+        {
+            BonusManager.instance.coins += GetSizeForLevel(Level) * GetSizeForLevel(Level) * (Level + 1) * 4;
+        }
         if (chestMode)
         {
             leveledOnChest = true;
@@ -557,14 +565,6 @@ public class GameManager : MonoBehaviour
         {
             CubeBuilder.instance.DeleteCurrentCube();
             CubeBuilder.instance.BuildCube(GetSizeForLevel(level));
-            if (complete)
-            {
-                BonusManager.instance.coins += GetSizeForLevel(Level) * GetSizeForLevel(Level) * (Level + 1) * 4 * 3;
-            }
-            else
-            {
-                BonusManager.instance.coins += GetSizeForLevel(Level) * GetSizeForLevel(Level) * (Level + 1) * 4;
-            }
         }
     }
 
