@@ -203,14 +203,17 @@ public class Player
         if (!paths.TryGetValue(t, out string path))
         {
             string name = t.gameObject.name.Replace("(Clone)", "");
-            List<Transform> siblings = t.parent ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild).ToList() : null;
-            if (siblings != null && siblings.Count(s => s.gameObject.name == t.gameObject.name) > 1)
-            {
-                name += "#" + siblings.Where(s => s.gameObject.name == t.gameObject.name).ToList().IndexOf(t);
-            }
             string parent = t.parent ? Path(t.parent, paths) : "";
-            path = parent == null || name == "CubeBuilder" || name == "HitEffect" || name == "[DOTween]" ? null : parent == "" ? name : parent + "/" + name;
-            paths[t] = path;
+            if (parent == null || name == "CubeBuilder" || name == "HitEffect" || name == "[DOTween]")
+            {
+                return paths[t] = null;
+            }
+            List<Transform> namesakes = t.parent ? Enumerable.Range(0, t.parent.childCount).Select(t.parent.GetChild).Where(s => s.gameObject.name == t.gameObject.name).ToList() : null;
+            if (namesakes != null && namesakes.Count > 1)
+            {
+                name += "#" + namesakes.IndexOf(t);
+            }
+            path = paths[t] = parent == "" ? name : parent + "/" + name;
         }
         return path;
     }

@@ -8,9 +8,9 @@ namespace Lean.Localization
     {
         public static Dictionary<string, string> Phrases = new Dictionary<string, string>();
 
-        public static string GetTranslationText(string name, string fallback = null)
+        public static string GetTranslationText(string name)
         {
-            return name != null && Phrases.TryGetValue(name, out string text) ? text : fallback;
+            return name != null && Phrases.TryGetValue(name, out string text) ? text : null;
         }
     }
 }

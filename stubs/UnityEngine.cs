@@ -248,10 +248,10 @@ namespace UnityEngine
                 if (Running(c) && !c.started)
                 {
                     c.started = true;
-                    toStart.Remove(c);
                     Send(c, "Start");
                 }
             }
+            toStart.RemoveAll(c => c.started || !c.Alive);
             foreach (Component c in updating.ToList())
             {
                 if (Running(c) && c.started)

@@ -43,7 +43,7 @@ public abstract class GameTest
     // Taps the cubes in view until the last one breaks and the chest shows.
     protected void BreakCube()
     {
-        while (!ChestShown)
+        for (int i = 0; i < 1000 && !ChestShown; i++)
         {
             Do(TapOn(Engine.Objects.First(o => o.activeSelf && o.GetComponent<Cube>()).transform.position));
         }

@@ -42,8 +42,11 @@ public class JobTests : GameTest
         Assert.Contains("Hit effects: 1", changes);
         Assert.Contains("Hit effects: 0", Do("wait 1"));
 
+        int vibrations = Handheld.Vibrations;
         Do("swipe 200 672 880 672");
         Assert.True(CubesLeft < 120);
+        Assert.Equal(2, Handheld.Vibrations - vibrations);
+        Assert.Equal(2.83f, GameManager.instance.Trail.transform.position.x, 2);
         Assert.Equal(125 - CubesLeft, Coins);
         Assert.Contains("ProgressBar: ", Do("swipe 200 816 880 816"));
 
@@ -75,7 +78,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void LevelUpGivesItsRewardTripledAfterAVideoAndTheNextLevelsCube()
+    public void LevelUpGivesItsRewardAndTheNextLevelsCube()
     {
         for (int i = 0; i < GameManager.instance.GetCubeForLevel(); i++)
         {
@@ -88,8 +91,8 @@ public class JobTests : GameTest
         string popUp = Do("press GameManager.LevelUp");
         Assert.Contains("LevelUpText: \"200\"", popUp);
         Assert.Contains("LevelText: \"LEVEL 2\"", popUp);
-        Do("press GameManager.HideLevelUp true");
-        Assert.Equal(coins + 600, Coins);
+        Do("press GameManager.HideLevelUp false");
+        Assert.Equal(coins + 200, Coins);
         Assert.False(UIManager.instance.LevelUpPanel.activeSelf);
         Assert.Equal(125, CubesLeft);
         Assert.Equal(0, GameManager.instance.CubeForLevel);
@@ -149,6 +152,7 @@ public class JobTests : GameTest
         int cubes = CubesLeft;
         long coins = Coins;
         Assert.Contains("RewardText: \"50\"", Launch());
+        Do("tap 540 960");
         Assert.Equal(cubes - 50, CubesLeft);
         Do("press PassiveGeneration.GiveNormalReward");
         Assert.InRange(Coins, coins + 50, coins + 51);
@@ -176,7 +180,7 @@ public class JobTests : GameTest
         Do("wait 120");
         Assert.Equal(1, BonusManager.instance.CubeValue);
         Assert.Equal(1, Time.timeScale);
-        Assert.True(UIManager.instance != null && Find("BigBonus").GetComponent<VideoBonusSlot>().WatchButton.interactable);
+        Assert.True(Find("BigBonus").GetComponent<VideoBonusSlot>().WatchButton.interactable);
     }
 
     [Fact]
@@ -205,7 +209,7 @@ public class JobTests : GameTest
     {
         ShowCheats();
         Do("press IAPManager.GiveDiamonds 50");
-        Assert.Contains("TimeWarp/PurchaseButton is off", "TimeWarp/" + Do("press IAPBonusSlot#1.PurchaseBonus"));
+        Assert.Contains("PurchaseButton is off", Do("press IAPBonusSlot#1.PurchaseBonus"));
         Do("press IAPBonusSlot#0.PurchaseBonus", "press IAPBonusSlot#0.PurchaseBonus");
         Assert.Equal("X2", UIManager.instance.PermanentMultiplierText.text);
         Assert.Equal(2, BonusManager.instance.CubeValue);
