@@ -191,6 +191,8 @@ public class Player
             }
         }
         state["|cubes"] = "Cubes left: " + Engine.Objects.Count(o => o.activeSelf && o.GetComponent<Cube>());
+        Vector3 facing = Engine.Objects.Last(o => o.name == "Cube").transform.forward;
+        state["|facing"] = string.Format(CultureInfo.InvariantCulture, "Cube facing: {0:0.00} {1:0.00} {2:0.00}", facing.x, facing.y, facing.z);
         state["|effects"] = "Hit effects: " + Engine.Objects.Count(o => o.GetComponent<CFX_AutoDestructShuriken>());
         state["|speed"] = "Game speed: x" + Time.timeScale;
         state["|vibrations"] = "Vibrations: " + Handheld.Vibrations;

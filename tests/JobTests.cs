@@ -14,12 +14,15 @@ public class JobTests : GameTest
         Assert.Contains("LevelText: \"LEVEL 1\"", screen);
         Assert.Contains("TutorialPanel: shown", screen);
         Assert.Equal(125, CubesLeft);
+        ShowCheats();
+        Do("press UIManager.SetLevel 2", "press UIManager.HideCheats");
         FinishCube();
         ShowCheats();
         Do("press IAPManager.GiveDiamonds 40", "press IAPBonusSlot#0.PurchaseBonus", "press GameManager.SetVibrate", "press UIManager.SetPremium", "press UIManager.SetGold 12345");
         long coins = Coins;
 
         screen = Launch();
+        Assert.Contains("LevelText: \"LEVEL 2\"", screen);
         Assert.Contains("CoinsText: \"12.3K\"", screen);
         Assert.Contains("FullCoinsText: \"" + coins + "\"", screen);
         Assert.Contains("DiamondText: \"20\"", screen);
