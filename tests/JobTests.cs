@@ -151,7 +151,8 @@ public class JobTests : GameTest
     {
         FinishCube();
         Do("quit");
-        PlayerPrefs.SetString(PassiveGeneration.PLAYER_PREFS_LAST_ACTION, DateTime.UtcNow.AddSeconds(-100).ToString());
+        // Saved to the second: 99.5 s ago reads as 99 or 100 s away, both 50 cubes at 0.5 a second
+        PlayerPrefs.SetString(PassiveGeneration.PLAYER_PREFS_LAST_ACTION, DateTime.UtcNow.AddSeconds(-99.5).ToString());
         int cubes = CubesLeft;
         long coins = Coins;
         Assert.Contains("RewardText: \"50\"", Launch());
@@ -162,7 +163,7 @@ public class JobTests : GameTest
         Assert.False(UIManager.instance.RewardPanel.activeSelf);
 
         Do("pause");
-        PlayerPrefs.SetString(PassiveGeneration.PLAYER_PREFS_LAST_ACTION, DateTime.UtcNow.AddSeconds(-400).ToString());
+        PlayerPrefs.SetString(PassiveGeneration.PLAYER_PREFS_LAST_ACTION, DateTime.UtcNow.AddSeconds(-399.5).ToString());
         Assert.Contains("RewardText: \"200\"", Do("resume"));
         Assert.Equal(3, GameManager.instance.CubeForLevel);
         coins = Coins;
