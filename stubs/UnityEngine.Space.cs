@@ -90,6 +90,7 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
+        // Keeps the local position, rotation and scale.
         public void SetParent(Transform newParent)
         {
             if (parentTransform)
