@@ -21,7 +21,7 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            GameObject source = original as GameObject ?? ((Component)(object)original).gameObject;
+            GameObject source = Engine.Owner(original);
             Dictionary<Object, Object> copies = new Dictionary<Object, Object>();
             GameObject copy = Engine.Clone(source, copies);
             copy.name = source.name + "(Clone)";
@@ -211,14 +211,15 @@ namespace UnityEngine
         // Takes an object and its children out of the running scene: a prefab, whose scripts don't run.
         public static T Prefab<T>(T root) where T : Object
         {
-            GameObject go = root as GameObject ?? ((Component)(object)root).gameObject;
-            foreach (GameObject o in Tree(go))
+            foreach (GameObject o in Tree(Owner(root)))
             {
                 o.inScene = false;
                 objects.Remove(o);
             }
             return root;
         }
+
+        internal static GameObject Owner(Object obj) { return obj as GameObject ?? ((Component)obj).gameObject; }
 
         // Runs an action at the start of the next frame: a service's answer that comes later.
         public static void Later(Action action) { later.Add(action); }
