@@ -7,7 +7,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 // Each test launches the example's scene on fresh saved progress and plays it through the example's player.
-public abstract class GameTest
+public abstract class GameTest : IDisposable
 {
     protected Player player = new Player();
 
@@ -16,6 +16,12 @@ public abstract class GameTest
         PlayerPrefs.FilePath = Path.Combine(Path.GetTempPath(), "program-tests", "PlayerPrefs.txt");
         PlayerPrefs.DeleteAll();
         Launch();
+    }
+
+    // A test that opens the store closes it again.
+    public void Dispose()
+    {
+        VoodooSauce.OpenStore(null);
     }
 
     protected string Launch()

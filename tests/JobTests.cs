@@ -192,20 +192,13 @@ public class JobTests : GameTest
     {
         Assert.Contains("IAPPurchaseSlot#0/PurchaseButton/PurchaseButtonText: \"UNAVAILABLE\"", Launch());
         Assert.Contains("PurchaseButton is off", Do("press IAPPurchaseSlot#0.Purchase"));
-        try
-        {
-            VoodooSauce.OpenStore(new Dictionary<string, string> { ["com.moonlight.cube.iap.55diamonds"] = "$1.99", ["com.moonlight.cube.iap.noads"] = "$2.99" });
-            Assert.Contains("IAPPurchaseSlot#1/PurchaseButton/PurchaseButtonText: \"$1.99\"", Do("wait 0.1"));
-            Do("press IAPPurchaseSlot#1.Purchase");
-            Assert.Equal(55, IAPManager.instance.Diamonds);
-            Assert.Equal("$1.99", BonusList.instance.IAPSlots[1].PurchaseButtonText.text);
-            Assert.Contains("NoAdsSlot/PurchaseButton/PurchaseButtonText: \"OWNED\"", Do("press NoAdsSlot.PurchaseNoAds"));
-            Assert.True(VoodooSauce.IsPremium());
-        }
-        finally
-        {
-            VoodooSauce.OpenStore(null);
-        }
+        VoodooSauce.OpenStore(new Dictionary<string, string> { ["com.moonlight.cube.iap.55diamonds"] = "$1.99", ["com.moonlight.cube.iap.noads"] = "$2.99" });
+        Assert.Contains("IAPPurchaseSlot#1/PurchaseButton/PurchaseButtonText: \"$1.99\"", Do("wait 0.1"));
+        Do("press IAPPurchaseSlot#1.Purchase");
+        Assert.Equal(55, IAPManager.instance.Diamonds);
+        Assert.Equal("$1.99", BonusList.instance.IAPSlots[1].PurchaseButtonText.text);
+        Assert.Contains("NoAdsSlot/PurchaseButton/PurchaseButtonText: \"OWNED\"", Do("press NoAdsSlot.PurchaseNoAds"));
+        Assert.True(VoodooSauce.IsPremium());
     }
 
     [Fact]

@@ -115,25 +115,18 @@ public class RuleTests : GameTest
     [Fact]
     public void AFailedPurchaseGivesTheButtonBackAndRestoreGivesTheOwnedNoAds()
     {
-        try
-        {
-            VoodooSauce.OpenStore(new Dictionary<string, string> { ["com.moonlight.cube.iap.noads"] = "$2.99" }, "com.moonlight.cube.iap.noads");
-            Do("wait 0.1");
-            NoAdsSlot noAds = BonusList.instance.NoAdsSlot;
-            noAds.PurchaseNoAds();
-            Assert.Equal("LOADING...", noAds.PurchaseButtonText.text);
-            Do("wait 0.1");
-            Assert.Equal("$2.99", noAds.PurchaseButtonText.text);
-            Assert.True(noAds.PurchaseButton.interactable);
-            Assert.False(VoodooSauce.IsPremium());
+        VoodooSauce.OpenStore(new Dictionary<string, string> { ["com.moonlight.cube.iap.noads"] = "$2.99" }, "com.moonlight.cube.iap.noads");
+        Do("wait 0.1");
+        NoAdsSlot noAds = BonusList.instance.NoAdsSlot;
+        noAds.PurchaseNoAds();
+        Assert.Equal("LOADING...", noAds.PurchaseButtonText.text);
+        Do("wait 0.1");
+        Assert.Equal("$2.99", noAds.PurchaseButtonText.text);
+        Assert.True(noAds.PurchaseButton.interactable);
+        Assert.False(VoodooSauce.IsPremium());
 
-            Assert.Contains("NoAdsSlot/PurchaseButton/PurchaseButtonText: \"OWNED\"", Do("press RestoreSlot.Restore"));
-            Assert.True(VoodooSauce.IsPremium());
-        }
-        finally
-        {
-            VoodooSauce.OpenStore(null);
-        }
+        Assert.Contains("NoAdsSlot/PurchaseButton/PurchaseButtonText: \"OWNED\"", Do("press RestoreSlot.Restore"));
+        Assert.True(VoodooSauce.IsPremium());
     }
 
     [Fact]
