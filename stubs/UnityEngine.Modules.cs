@@ -14,7 +14,9 @@ namespace UnityEngine.UI
     public class Image : Component
     {
         public Color color = Color.white;
-        public float fillAmount = 1;
+        float fill = 1;
+        // Kept between 0 and 1, as Unity's.
+        public float fillAmount { get { return fill; } set { fill = System.Math.Clamp(value, 0, 1); } }
         public Sprite sprite;
     }
 

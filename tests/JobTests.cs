@@ -213,9 +213,12 @@ public class JobTests : GameTest
 
         FinishCube();
         long coins = Coins;
-        string warp = Do("press IAPBonusSlot#1.PurchaseBonus", "wait 1");
+        Do("press IAPBonusSlot#1.PurchaseBonus");
+        long given = Coins - coins;
+        Assert.InRange(given, 7200, 7210);
+        string warp = Do("wait 1");
         Assert.Contains("TimeWarpButtonText: \"COLLECT\"", warp);
-        Assert.InRange(Coins - coins, 7200, 7210);
+        Assert.Contains("TimeWarpRewardText: \"" + given + "\"", warp);
         Do("press UIManager.HideTimeWarp");
         Assert.False(UIManager.instance.TimeWarpPanel.activeSelf);
     }

@@ -312,7 +312,7 @@ public class UIManager : MonoBehaviour
     IEnumerator TimeWarpCounter(long reward, long minutes){
         int i = 0;
         int totalSteps = 50;
-        while (i < totalSteps)
+        while (i <= totalSteps)
         {
             float currentReward = Mathf.Lerp(0, (float) reward, ((float)i / (float)totalSteps));
             int currentminutes = (int)Mathf.Lerp(minutes, 0, ((float)i / (float)totalSteps));
