@@ -48,6 +48,7 @@ public class Player
                 break;
             case "pause":
             case "resume":
+                Engine.Send("OnApplicationFocus", words[0] == "resume");
                 Engine.Send("OnApplicationPause", words[0] == "pause");
                 break;
             case "quit":

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -67,6 +68,13 @@ public class RuleTests : GameTest
         bonuses.coins = 999;
         Assert.False(bonuses.CanSpendCoins(1000));
         Assert.True(bonuses.SpendCoins(999));
+
+        // On a device whose decimal separator is a comma, coins of "1.9K" still fall short of a "2K" price
+        CultureInfo.CurrentCulture = new CultureInfo("") { NumberFormat = { NumberDecimalSeparator = ",", NumberGroupSeparator = "." } };
+        bonuses.coins = 1900;
+        Assert.False(bonuses.CanSpendCoins(2000));
+        Assert.False(bonuses.SpendCoins(2000));
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     }
 
     [Fact]

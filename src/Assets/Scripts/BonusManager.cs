@@ -418,8 +418,8 @@ public class BonusManager : MonoBehaviour {
             {
                 string paramString = coinString.Replace(",", ".").Substring(0, coinString.Length - 1);
                 string priceStr = priceString.Replace(",", ".").Substring(0, priceString.Length - 1);
-                float parsedParam = float.Parse(paramString);
-                float parsedPrice = float.Parse(priceStr);
+                float parsedParam = float.Parse(paramString, System.Globalization.CultureInfo.InvariantCulture);
+                float parsedPrice = float.Parse(priceStr, System.Globalization.CultureInfo.InvariantCulture);
                 if(parsedParam >= parsedPrice)
                 {
                     coins -= price;
@@ -448,8 +448,8 @@ public class BonusManager : MonoBehaviour {
             {
                 string paramString = coinString.Replace(",", ".").Substring(0, coinString.Length - 1);
                 string priceStr = priceString.Replace(",", ".").Substring(0, priceString.Length - 1);
-                float parsedParam = float.Parse(paramString);
-                float parsedPrice = float.Parse(priceStr);
+                float parsedParam = float.Parse(paramString, System.Globalization.CultureInfo.InvariantCulture);
+                float parsedPrice = float.Parse(priceStr, System.Globalization.CultureInfo.InvariantCulture);
                 if (parsedParam >= parsedPrice)
                 {
                     return true;

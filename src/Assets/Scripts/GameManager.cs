@@ -510,6 +510,7 @@ public class GameManager : MonoBehaviour
         UIManager.instance.SuperLevelUpPopUpButton.interactable = false;
 
         PassiveGeneration.instance.CanShowPopUp = false;
+        givingLevelUpReward = false;
         if (super)
         {
             VoodooSauce.ShowRewardedVideo(tripleReward);

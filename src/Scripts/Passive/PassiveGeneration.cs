@@ -21,6 +21,7 @@ public class PassiveGeneration : MonoBehaviour
     private float startCheckTime;
     private float displayMaxDelay = 5.0f;
     private bool displayDone = false;
+    private bool displayLaunched = false;
 
     // Used in Awake state
     private void Awake()
@@ -52,6 +53,11 @@ public class PassiveGeneration : MonoBehaviour
 
     public void LaunchDisplay()
     {
+        if (displayLaunched)
+        {
+            return;
+        }
+        displayLaunched = true;
         DisplayCheck = StartCoroutine(CheckDisplay());
     }
 
@@ -165,6 +171,7 @@ public class PassiveGeneration : MonoBehaviour
         {
             SetLastTimeAsNow();
             StopCoroutine(DisplayCheck);
+            displayLaunched = false;
         }
     }
 
@@ -179,6 +186,7 @@ public class PassiveGeneration : MonoBehaviour
         {
             SetLastTimeAsNow();
             StopCoroutine(DisplayCheck);
+            displayLaunched = false;
         }
         else
         {
