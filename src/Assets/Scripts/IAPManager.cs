@@ -77,7 +77,7 @@ public class IAPManager : MonoBehaviour, IPurchaseDelegate
         BonusList.instance.NoAdsSlot.InitializeSuccess();
         foreach (IAPPurchaseSlot slot in BonusList.instance.IAPSlots)
         {
-            slot.InitializeSuccess(VoodooSauce.GetLocalizedProductPrice(PuchaseBundleFromPurchaseCode(slot.id)));
+            slot.InitializeSuccess(VoodooSauce.GetLocalizedProductPrice(PurchaseBundleFromPurchaseCode(slot.id)));
         }
     }
 
@@ -151,10 +151,10 @@ public class IAPManager : MonoBehaviour, IPurchaseDelegate
     public void PurchaseDiamonds(AvailableIAP purchaseCode)
     {
         Debug.Log("Purchase : " + purchaseCode);
-        VoodooSauce.Purchase(PuchaseBundleFromPurchaseCode(purchaseCode));
+        VoodooSauce.Purchase(PurchaseBundleFromPurchaseCode(purchaseCode));
     }
 
-    private string PuchaseBundleFromPurchaseCode(AvailableIAP purchaseCode)
+    private string PurchaseBundleFromPurchaseCode(AvailableIAP purchaseCode)
     {
         switch (purchaseCode)
         {

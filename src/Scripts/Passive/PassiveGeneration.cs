@@ -15,7 +15,7 @@ public class PassiveGeneration : MonoBehaviour
     private long _currentReward;
 
     private bool isReady = false;
-    private bool rewardedInProgess = false;
+    private bool rewardedInProgress = false;
 
     private Coroutine DisplayCheck;
     private float startCheckTime;
@@ -72,7 +72,7 @@ public class PassiveGeneration : MonoBehaviour
         {
             return;
         }
-        rewardedInProgess = true;
+        rewardedInProgress = true;
         _currentReward = (long)Mathf.Ceil(GetIncomePerSecond() * elapsedTime);
 
         long cubesHit = _currentReward;
@@ -106,7 +106,7 @@ public class PassiveGeneration : MonoBehaviour
         }
         else
         {
-            rewardedInProgess = false;
+            rewardedInProgress = false;
         }
     }
 
@@ -121,7 +121,7 @@ public class PassiveGeneration : MonoBehaviour
     {
         CanShowPopUp = true;
         BonusManager.instance.coins += _currentReward;
-        rewardedInProgess = false;
+        rewardedInProgress = false;
         PlayerPrefs.DeleteKey(PLAYER_PREFS_LAST_ACTION);
         UIManager.instance.HideReward();
 
@@ -229,11 +229,11 @@ public class PassiveGeneration : MonoBehaviour
 
     private void SetLastTimeAsNow()
     {
-        if (rewardedInProgess)
+        if (rewardedInProgress)
         {
             return;
         }
-        rewardedInProgess = true;
+        rewardedInProgress = true;
         PlayerPrefs.SetString(PLAYER_PREFS_LAST_ACTION, DateTime.UtcNow.ToString());
     }
 

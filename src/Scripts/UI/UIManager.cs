@@ -54,7 +54,7 @@ public class UIManager : MonoBehaviour
     public Text TimeWarpButtonText;
     public Text TimeWarpRewardText;
     long currentTimeWarpReward;
-    long currentTimeWardMinutes;
+    long currentTimeWarpMinutes;
 
     public Button VibrationButton;
     public Image VibrationButtonImage;
@@ -291,11 +291,11 @@ public class UIManager : MonoBehaviour
         TimeWarpButtonText.text = daysString + ":" + hoursString + ":" + minutesString;
         TimeWarpRewardText.text = "0";
         currentTimeWarpReward = reward;
-        currentTimeWardMinutes = totalMinutes;
+        currentTimeWarpMinutes = totalMinutes;
         TimeWarpPopUp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 1526);
         TimeWarpPopUp.GetComponent<RectTransform>().DOAnchorPosY(Screen.height / 2f * 75f / 540f, 0.3f).SetEase(Ease.OutBack).OnComplete(() =>
         {
-            StartCoroutine(TimeWarpCounter(currentTimeWarpReward, currentTimeWardMinutes));
+            StartCoroutine(TimeWarpCounter(currentTimeWarpReward, currentTimeWarpMinutes));
         });
         GameManager.instance.ShowingReward = true;
     }
