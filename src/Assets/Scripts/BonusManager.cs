@@ -416,11 +416,11 @@ public class BonusManager : MonoBehaviour {
         {
             if(priceString.Substring(priceString.Length - 1).Equals(coinString.Substring(coinString.Length - 1)))
             {
-                string paramString = coinString.Replace(",", ".").Substring(0, coinString.Length - 1);
+                string coinsStr = coinString.Replace(",", ".").Substring(0, coinString.Length - 1);
                 string priceStr = priceString.Replace(",", ".").Substring(0, priceString.Length - 1);
-                float parsedParam = float.Parse(paramString, System.Globalization.CultureInfo.InvariantCulture);
+                float parsedCoins = float.Parse(coinsStr, System.Globalization.CultureInfo.InvariantCulture);
                 float parsedPrice = float.Parse(priceStr, System.Globalization.CultureInfo.InvariantCulture);
-                if(parsedParam >= parsedPrice)
+                if(parsedCoins >= parsedPrice)
                 {
                     coins -= price;
                     return true;
@@ -446,11 +446,11 @@ public class BonusManager : MonoBehaviour {
         {
             if (priceString.Substring(priceString.Length - 1).Equals(coinString.Substring(coinString.Length - 1)))
             {
-                string paramString = coinString.Replace(",", ".").Substring(0, coinString.Length - 1);
+                string coinsStr = coinString.Replace(",", ".").Substring(0, coinString.Length - 1);
                 string priceStr = priceString.Replace(",", ".").Substring(0, priceString.Length - 1);
-                float parsedParam = float.Parse(paramString, System.Globalization.CultureInfo.InvariantCulture);
+                float parsedCoins = float.Parse(coinsStr, System.Globalization.CultureInfo.InvariantCulture);
                 float parsedPrice = float.Parse(priceStr, System.Globalization.CultureInfo.InvariantCulture);
-                if (parsedParam >= parsedPrice)
+                if (parsedCoins >= parsedPrice)
                 {
                     return true;
                 }

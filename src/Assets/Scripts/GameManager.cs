@@ -166,7 +166,7 @@ public class GameManager : MonoBehaviour
         }
     }
 
-    public void FingerDrag(Lean.Touch.LeanFinger lean)
+    public void FingerDrag(Lean.Touch.LeanFinger finger)
     {
         if (ShowingReward)
         {
@@ -176,7 +176,7 @@ public class GameManager : MonoBehaviour
         {
             if (!chestMode)
             {
-                DestroyUnderMouse(lean);
+                DestroyUnderMouse(finger);
             }
             else
             {
@@ -198,30 +198,30 @@ public class GameManager : MonoBehaviour
         }
         else
         {
-            RotateCube(lean);
+            RotateCube(finger);
         }
 
     }
 
-    private void RotateCube(Lean.Touch.LeanFinger lean)
+    private void RotateCube(Lean.Touch.LeanFinger finger)
     {
-        if (UIUtils.IsPointerOverUIObject(lean.StartScreenPosition))
+        if (UIUtils.IsPointerOverUIObject(finger.StartScreenPosition))
         {
             return;
         }
-        Vector3 delta = lean.ScaledDelta;
+        Vector3 delta = finger.ScaledDelta;
         CubeBuilder.instance.RotateCube(new Vector3(delta.y * Time.deltaTime * DragSensitivity, -delta.x * Time.deltaTime * DragSensitivity, 0));
     }
 
-    private void DestroyUnderMouse(Lean.Touch.LeanFinger lean)
+    private void DestroyUnderMouse(Lean.Touch.LeanFinger finger)
     {
         if (!chestMode)
         {
             RaycastHit hitInfo;
             Ray ray = GameCamera.ScreenPointToRay(Input.mousePosition);
-            if (lean != null)
+            if (finger != null)
             {
-                Trail.transform.position = lean.GetWorldPosition(1, GameCamera);
+                Trail.transform.position = finger.GetWorldPosition(1, GameCamera);
             }
             int touchBonus = 1;
             for (int i = 0; i < TouchBonusLevel; i++)

@@ -143,10 +143,10 @@ public class PassiveGeneration : MonoBehaviour
         CanShowPopUp = false;
         UIManager.instance.RewardButton.interactable = false;
         UIManager.instance.SuperRewardButton.interactable = false;
-        VoodooSauce.ShowRewardedVideo(GiveTripleReward);
+        VoodooSauce.ShowRewardedVideo(GiveDoubleReward);
     }
 
-    private void GiveTripleReward(bool complete)
+    private void GiveDoubleReward(bool complete)
     {
         if (complete)
         {
