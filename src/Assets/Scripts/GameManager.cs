@@ -349,7 +349,7 @@ public class GameManager : MonoBehaviour
             {
                 if (param.levelMaxToUnlock == level)
                 {
-                    if (Random.Range(0, 100) < ((float)cubeForLevel / ((float)GetCubeForLevel() - 1)) * 100)
+                    if (Random.Range(0, 100) < (float)cubeForLevel / (GetCubeForLevel() - 1) * 100)
                     {
                         currentUnlockIndex = param.index;
                         BonusManager.instance.UnlockBonusFromIndex(currentUnlockIndex);

@@ -216,7 +216,7 @@ public class PassiveGeneration : MonoBehaviour
                     timeToBreak -= b.reductionPerLevel * (10 - 1);
                     timeToBreak -= 0.1f * (b.level - 10);
                 }
-                incomePerSecond += 1.0f / timeToBreak * (float)b.cubeDestroy;
+                incomePerSecond += 1.0f / timeToBreak * b.cubeDestroy;
             }
         }
         return incomePerSecond;

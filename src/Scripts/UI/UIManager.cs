@@ -314,8 +314,8 @@ public class UIManager : MonoBehaviour
         int totalSteps = 50;
         while (i <= totalSteps)
         {
-            float currentReward = Mathf.Lerp(0, (float) reward, ((float)i / (float)totalSteps));
-            int currentminutes = (int)Mathf.Lerp(minutes, 0, ((float)i / (float)totalSteps));
+            float currentReward = Mathf.Lerp(0, reward, (float)i / totalSteps);
+            int currentminutes = (int)Mathf.Lerp(minutes, 0, (float)i / totalSteps);
             int realDays = currentminutes / (24 * 60);
             int minutesLeft = currentminutes - (realDays * 1440);
             int realHours = minutesLeft / 60;

@@ -41,7 +41,7 @@ public class VideoBonusSlot : MonoBehaviour
                     int bonusTimeLeft = Mathf.FloorToInt(BonusTimeSeconds - GameManager.instance.CurrentBigTime);
                     int minutes = bonusTimeLeft / 60;
                     int seconds = bonusTimeLeft - (minutes * 60);
-                    float progress = (float)bonusTimeLeft / BonusTimeSeconds;
+                    float progress = bonusTimeLeft / BonusTimeSeconds;
                     WatchButton.image.fillAmount = progress;
                     WatchButtonShadow.fillAmount = progress;
                     WatchButtonText.color = Color.white;
@@ -84,7 +84,7 @@ public class VideoBonusSlot : MonoBehaviour
                     int bonusTimeLeft = Mathf.FloorToInt(BonusTimeSeconds - GameManager.instance.CurrentSmallTime);
                     int minutes = bonusTimeLeft / 60;
                     int seconds = bonusTimeLeft - (minutes * 60);
-                    float progress = (float)bonusTimeLeft / BonusTimeSeconds;
+                    float progress = bonusTimeLeft / BonusTimeSeconds;
                     WatchButton.image.fillAmount = progress;
                     WatchButtonShadow.fillAmount = progress;
                     WatchButtonText.color = Color.white;
