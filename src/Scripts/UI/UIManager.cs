@@ -375,7 +375,7 @@ public class UIManager : MonoBehaviour
         }
         else
         {
-            Color col = new Color();
+            Color col;
             ColorUtility.TryParseHtmlString("#" + hexa, out col);
             GameCamera.backgroundColor = col;
         }
@@ -469,8 +469,7 @@ public class UIManager : MonoBehaviour
     {
         if (gold != null)
         {
-            long setgold = long.Parse(gold);
-            BonusManager.instance.coins = setgold;
+            BonusManager.instance.coins = long.Parse(gold);
         }
     }
 
