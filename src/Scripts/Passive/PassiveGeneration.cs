@@ -102,7 +102,7 @@ public class PassiveGeneration : MonoBehaviour
 
         if (_currentReward >= 1)
         {
-            UIManager.instance.ShowReward(Extensions.ToShortString(_currentReward), VoodooSauce.IsRewardedVideoAvailable());
+            UIManager.instance.ShowReward(_currentReward.ToShortString(), VoodooSauce.IsRewardedVideoAvailable());
         }
         else
         {
