@@ -37,6 +37,18 @@ public class RuleTests : GameTest
         Do("press BonusSlot#0.Upgrade", "tap 540 960");
         Assert.Equal(113, CubesLeft);
         Assert.Equal(109, Coins);
+
+        // A cube's core, tapped last beside an object that is no cube: only the core breaks.
+        FinishCube();
+        foreach (GameObject cube in Engine.Objects.Where(o => o.activeSelf && o.CompareTag("Cube")).ToList())
+        {
+            cube.GetComponent<Cube>().HitFromPassive();
+        }
+        new GameObject("Wall").AddComponent<BoxCollider>().transform.position = new Vector3(0, 1, 0);
+        long coins = Coins;
+        Do(TapOn(Vector3.zero));
+        Assert.Equal(coins + 9, Coins);
+        Assert.True(ChestShown);
     }
 
     [Fact]

@@ -253,7 +253,7 @@ public class GameManager : MonoBehaviour
                         RaycastHit newHitInfo;
                         if (bonusDestroyedSofar < bonusDestroyed && Physics.Raycast(hitInfo.transform.position, hitInfo.transform.up, out newHitInfo, 1))
                         {
-                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || newHitInfo.transform.gameObject.CompareTag("CoreCube"))
                             {
                                 Cube newHitCube = newHitInfo.transform.GetComponent<Cube>();
                                 newHitCube.Hit(bonusDestroyedSofar < 5);
@@ -263,7 +263,7 @@ public class GameManager : MonoBehaviour
                         // downward
                         if (bonusDestroyedSofar < bonusDestroyed && Physics.Raycast(hitInfo.transform.position, -hitInfo.transform.up, out newHitInfo, 1))
                         {
-                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || newHitInfo.transform.gameObject.CompareTag("CoreCube"))
                             {
                                 Cube newHitCube = newHitInfo.transform.GetComponent<Cube>();
                                 newHitCube.Hit(bonusDestroyedSofar < 5);
@@ -273,7 +273,7 @@ public class GameManager : MonoBehaviour
                         // forward
                         if (bonusDestroyedSofar < bonusDestroyed && Physics.Raycast(hitInfo.transform.position, hitInfo.transform.forward, out newHitInfo, 1))
                         {
-                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || newHitInfo.transform.gameObject.CompareTag("CoreCube"))
                             {
                                 Cube newHitCube = newHitInfo.transform.GetComponent<Cube>();
                                 newHitCube.Hit(bonusDestroyedSofar < 5);
@@ -283,7 +283,7 @@ public class GameManager : MonoBehaviour
                         // backward
                         if (bonusDestroyedSofar < bonusDestroyed && Physics.Raycast(hitInfo.transform.position, -hitInfo.transform.forward, out newHitInfo, 1))
                         {
-                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || newHitInfo.transform.gameObject.CompareTag("CoreCube"))
                             {
                                 Cube newHitCube = newHitInfo.transform.GetComponent<Cube>();
                                 newHitCube.Hit(bonusDestroyedSofar < 5);
@@ -293,7 +293,7 @@ public class GameManager : MonoBehaviour
                         // right
                         if (bonusDestroyedSofar < bonusDestroyed && Physics.Raycast(hitInfo.transform.position, hitInfo.transform.right, out newHitInfo, 1))
                         {
-                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || newHitInfo.transform.gameObject.CompareTag("CoreCube"))
                             {
                                 Cube newHitCube = newHitInfo.transform.GetComponent<Cube>();
                                 newHitCube.Hit(bonusDestroyedSofar < 5);
@@ -303,7 +303,7 @@ public class GameManager : MonoBehaviour
                         // left
                         if (bonusDestroyedSofar < bonusDestroyed && Physics.Raycast(hitInfo.transform.position, -hitInfo.transform.right, out newHitInfo, 1))
                         {
-                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                            if (newHitInfo.transform.gameObject.CompareTag("Cube") || newHitInfo.transform.gameObject.CompareTag("CoreCube"))
                             {
                                 Cube newHitCube = newHitInfo.transform.GetComponent<Cube>();
                                 newHitCube.Hit(bonusDestroyedSofar < 5);
@@ -316,7 +316,7 @@ public class GameManager : MonoBehaviour
                             Collider[] cubeHit = Physics.OverlapSphere(hitInfo.transform.position, 5);
                             foreach (Collider col in cubeHit)
                             {
-                                if (col.transform.CompareTag("Cube") || hitInfo.transform.gameObject.CompareTag("CoreCube"))
+                                if (col.transform.CompareTag("Cube") || col.transform.CompareTag("CoreCube"))
                                 {
                                     if (bonusDestroyedSofar < bonusDestroyed)
                                     {
